@@ -40,11 +40,18 @@ namespace ReportService
             return arreglo == null ? Convert.ToString(valor) : "{" + string.Join(", ", arreglo.Select(Valor)) + "}";
         }
 
-        /// <summary>Prints and returns the line for one operation, refusing a session without login.</summary>
-        private string Registrar(string operacion, params object[] argumentos)
+        /// <summary>Prints and returns the line for one operation.</summary>
+        private string Linea(string operacion, object[] argumentos)
         {
             string texto = "[" + usuario + "/" + empresa + "] " + operacion + "(" + string.Join(", ", argumentos.Select(Valor)) + ")";
             Console.WriteLine(texto);
+            return texto;
+        }
+
+        /// <summary>As Linea, refusing a session without login.</summary>
+        private string Registrar(string operacion, params object[] argumentos)
+        {
+            string texto = Linea(operacion, argumentos);
             if (usuario == null)
                 throw new FaultException("La sesión no ha iniciado sesión con ProgramLogin");
             return texto;
@@ -53,7 +60,7 @@ namespace ReportService
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             string nombre = Convert.ToString(pDataIN[0]);
-            Console.WriteLine("[" + usuario + "/" + empresa + "] ProgramLogin(" + Valor(pDataIN) + ")");
+            Linea("ProgramLogin", new object[] { pDataIN });
             if (nombre == "")
             {
                 pDataOUT = new object[0];
