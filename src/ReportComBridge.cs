@@ -76,7 +76,7 @@ namespace ReportBridge
             try
             {
                 // A null result becomes DBNull.Value so the COM caller receives an empty variant
-                // rather than a missing one. The retry paths below do the same.
+                // rather than a missing one. The retry path below does the same.
                 Object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
                     return DBNull.Value;
@@ -100,11 +100,10 @@ namespace ReportBridge
             }
             catch (TimeoutException ex) // Se pasó el tiempo de conexión
             {
+                // The service may already have applied the delta, so the channel is rebuilt but
+                // the delta is not sent again.
                 InicializaServer();
-                Object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj == null)
-                    return DBNull.Value;
-                return obj;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -541,8 +540,6 @@ namespace ReportBridge
             object[] Param;
             int resul;
             object[] Param2;
-            object[] Param3;
-            int resul3;
             try
             {
                 // The cast sits inside the try, so a wrong input type surfaces as a COMException
@@ -558,8 +555,8 @@ namespace ReportBridge
             }
             catch (CommunicationException ex)
             {
-                // A dropped connection or a timeout reconnects and runs the SQL once more. A
-                // failure in the retry propagates unwrapped.
+                // A dropped connection reconnects and runs the SQL once more. A failure in the
+                // retry propagates unwrapped.
                 InicializaServer();
                 Param = (object[])pDataIN;
                 resul = com.EjecutarSQL(Param, out Param2, out pStError);
@@ -568,11 +565,10 @@ namespace ReportBridge
             }
             catch (TimeoutException ex)
             {
+                // The service may already have run the SQL, so the channel is rebuilt but the
+                // SQL is not sent again.
                 InicializaServer();
-                Param3 = (object[])pDataIN;
-                resul3 = com.EjecutarSQL(Param3, out Param2, out pStError);
-                pDataOUT = Param2;
-                return resul3;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Threading;
 using ReportBridge;
 using ReportService;
@@ -30,12 +32,21 @@ public class ReportComBridgeTests : IDisposable
 
     public void Dispose()
     {
+        ServicioReportes.Demora = 0;
         host.Close();
     }
 
     private int Login(string usuario)
     {
         return bridge.ProgramLogin(new object[] { usuario }, out salida, out error);
+    }
+
+    /// <summary>Makes the service answer after the bridge's channel has given up waiting.</summary>
+    private void Demorar()
+    {
+        IContextChannel canal = (IContextChannel)typeof(ReportComBridge).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bridge);
+        canal.OperationTimeout = TimeSpan.FromMilliseconds(300);
+        ServicioReportes.Demora = 1000;
     }
 
     private void Reiniciar()
@@ -87,6 +98,9 @@ public class ReportComBridgeTests : IDisposable
         bridge.AS_Execute("prov", "update", ref parametros, ref owner);
         Assert.Contains("[ana/] AS_ApplyUpdates(prov, delta, 5, o)", consola.ToString());
         Assert.Contains("[ana/] AS_Execute(prov, update, p, o)", consola.ToString());
+        Demorar();
+        Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("prov", "otro", 5, out errores, ref owner));
+        Assert.Single(Regex.Matches(consola.ToString(), "AS_ApplyUpdates\\(prov, otro"));
     }
 
     [Fact]
@@ -142,6 +156,9 @@ public class ReportComBridgeTests : IDisposable
         Assert.Equal(2, bridge.EjecutarSQL(new object[] { "select ?", 7 }, out salida, out error));
         Assert.Equal(new object[] { "[ana/] EjecutarSQL({select ?, 7})" }, salida);
         Assert.Equal("", error);
+        Demorar();
+        Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "insert ?", 8 }, out salida, out error));
+        Assert.Single(Regex.Matches(consola.ToString(), "EjecutarSQL\\(\\{insert"));
     }
 
     [Fact]
@@ -187,10 +204,14 @@ public class ReportComBridgeTests : IDisposable
         bridge.AsignaEmpresa(new object[] { "EMP" });
         Reiniciar();
         Assert.Equal("[ana/] AS_GetRecords(prov, 10, 0, sql, {1}, o)", GetRecords("sql", 1));
+        // Mono reports the dropped connection as a timeout, so a write is not sent again, but
+        // the channel is rebuilt for the next call.
         Reiniciar();
         int errores;
+        Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("prov", "delta", 0, out errores, ref owner));
         Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("prov", "delta", 0, out errores, ref owner));
         Reiniciar();
+        Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
         Assert.Equal(1, bridge.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
         Assert.Equal(new object[] { "[ana/] EjecutarSQL({select 1})" }, salida);
     }

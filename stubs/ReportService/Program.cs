@@ -16,6 +16,9 @@ namespace ReportService
         private string usuario;
         private string empresa;
 
+        /// <summary>Milliseconds each operation after login waits before it answers; 0 unless a test sets it.</summary>
+        public static int Demora;
+
         /// <summary>Starts the service on the given port; Close() on the host stops it.</summary>
         public static ServiceHost Abrir(int puerto)
         {
@@ -54,6 +57,7 @@ namespace ReportService
             string texto = Linea(operacion, argumentos);
             if (usuario == null)
                 throw new FaultException("La sesión no ha iniciado sesión con ProgramLogin");
+            Thread.Sleep(Demora);
             return texto;
         }
 
