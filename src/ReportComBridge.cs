@@ -67,6 +67,8 @@ namespace ReportBridge
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IReportService> SW;
             SW = new KactusDiscovery.ServiceWrapper<ServiceReference.IReportService>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = SW.Channel;
         }
 
