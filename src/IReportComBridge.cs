@@ -10,7 +10,7 @@ namespace ReportBridge
         /// Must be called before any other member, because it creates the service channel that all
         /// the others use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         /// <summary>
         /// Call after Set_Appserver. The login data given here is reused on automatic reconnects.
         /// </summary>

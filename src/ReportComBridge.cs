@@ -29,10 +29,10 @@ namespace ReportBridge
         private object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// The two connection values last passed to Set_Appserver. InicializaServer reuses them to
+        /// The host and port last passed to Set_Appserver. InicializaServer reuses them to
         /// rebuild the channel.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_servidor, g_puerto;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         
@@ -46,13 +46,13 @@ namespace ReportBridge
 
         /// <summary>
         /// Rebuilds the channel and replays the stored login. This only works after Set_Appserver
-        /// and ProgramLogin have each succeeded once. Otherwise g_valueA, g_valueB or g_data_in is
+        /// and ProgramLogin have each succeeded once. Otherwise g_servidor, g_puerto or g_data_in is
         /// still null. Only a login result of 1 is treated as failure. ProgramLogin reports a
         /// transport failure as 0, so that case does not throw here.
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -61,12 +61,12 @@ namespace ReportBridge
         /// Saves the values before opening the channel, so a later reconnect can rebuild it the
         /// same way.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             KactusDiscovery.ServiceWrapper<ServiceReference.IReportService> SW;
-            SW = new KactusDiscovery.ServiceWrapper<ServiceReference.IReportService>(valueA, valueB);
+            SW = new KactusDiscovery.ServiceWrapper<ServiceReference.IReportService>(servidor, puerto);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = SW.Channel;
