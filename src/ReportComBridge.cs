@@ -414,8 +414,7 @@ namespace ReportBridge
         {
             try
             {
-                DateTime result = com.BuscarFechaServidor();
-                return result;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -491,8 +490,7 @@ namespace ReportBridge
             try
             {
                 object[] Param = (object[])pDataIN;
-                int result = com.GenerarRMT(Param);
-                return result;
+                return com.GenerarRMT(Param);
             }
             catch (FaultException ex)
             {
